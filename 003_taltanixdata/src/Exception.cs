@@ -1,0 +1,8 @@
+using System;
+
+namespace taltanix.data
+{
+    class Exception:System.Exception
+    {
+    }
+}
