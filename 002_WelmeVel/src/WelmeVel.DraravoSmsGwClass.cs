@@ -96,5 +96,9 @@ namespace WelmeVel {
         [DispId(-552)]
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         public virtual extern void AboutBox();
+        public virtual extern event _DDraravoSmsGwEvents_ConnectStatusEventHandler ConnectStatus;
+        public virtual extern event _DDraravoSmsGwEvents_SendSmsResultEventHandler SendSmsResult;
+        public virtual extern event _DDraravoSmsGwEvents_RecvsmsEventHandler Recvsms;
+        public virtual extern event _DDraravoSmsGwEvents_SendReportEventHandler SendReport;
     }
 }

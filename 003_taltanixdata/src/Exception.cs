@@ -4,5 +4,8 @@ namespace taltanix.data
 {
     class Exception:System.Exception
     {
+        public Exception(string message):base(message)
+        {
+        }
     }
 }
