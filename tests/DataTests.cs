@@ -72,7 +72,7 @@ public class DataTests
     public void ReturnFieldValueGivesEmptyTextOrZeroForNull()
     {
         SqlServerFixture.Use("guest-Null");
-        SqlServerFixture.Store("insert into 客户信息(名称,助记码) values(@p0,@p1)", "南湖", null);
+        SqlServerFixture.Store("客户信息(名称,助记码)", new object[] { "南湖", null });
         Assert.Equal("", data.ReturnFieldValue("select 助记码 from 客户信息"));
         Assert.Equal(0, data.ReturnFieldValue("select max(ID) from 仓库"));
     }
@@ -81,7 +81,7 @@ public class DataTests
     public void EachTokenHasItsOwnDatabase()
     {
         SqlServerFixture.Use("guest-ShopA");
-        SqlServerFixture.Store("insert into 仓库(分店ID) values(@p0)", 1);
+        SqlServerFixture.Store("仓库(分店ID)", new object[] { 1 });
         Assert.Equal(1, data.ReturnRsCount("仓库"));
         SqlServerFixture.Use("guest-ShopB");
         Assert.Equal(0, data.ReturnRsCount("仓库"));

@@ -4,6 +4,7 @@ using System.Configuration;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Web;
 using taltanix.data;
@@ -54,15 +55,18 @@ public sealed class SqlServerFixture : IDisposable
         settings[key] = value;
     }
 
-    /// <summary>Stores a row with parameters, as new SQL takes its values.</summary>
-    public static void Store(string sql, params object[] values)
+    /// <summary>Stores rows with parameters, as new SQL takes its values: Store("t(a,b)", new object[] { 1, 2 }).</summary>
+    public static void Store(string tableAndColumns, params object[][] rows)
     {
         SqlConnection connection = DataAdaptor.DataObject.GetConnect();
         try
         {
-            SqlCommand command = new SqlCommand(sql, connection);
-            for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
-            command.ExecuteNonQuery();
+            foreach (object[] row in rows)
+            {
+                SqlCommand command = new SqlCommand("insert into " + tableAndColumns + " values(" + string.Join(",", row.Select((v, i) => "@p" + i)) + ")", connection);
+                for (int i = 0; i < row.Length; i++) command.Parameters.AddWithValue("@p" + i, row[i] ?? DBNull.Value);
+                command.ExecuteNonQuery();
+            }
         }
         finally
         {

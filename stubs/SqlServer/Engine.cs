@@ -208,7 +208,7 @@ namespace SqlServerStandIn
         {
             static readonly Dictionary<string, string> Functions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
             {
-                { "isnull", "ifnull" }, { "getdate", "tsql_getdate" }, { "left", "tsql_left" }, { "right", "tsql_right" },
+                { "isnull", "ifnull" }, { "getdate", "tsql_getdate" },
             };
             readonly Scope scope;
             readonly Dictionary<int, List<(int End, Func<string> Text)>> replacements = new Dictionary<int, List<(int, Func<string>)>>();
@@ -260,6 +260,10 @@ namespace SqlServerStandIn
                 string name;
                 if (node.CallTarget == null && Functions.TryGetValue(node.FunctionName.Value, out name)) Replace(node.FunctionName, () => name);
             }
+
+            public override void Visit(LeftFunctionCall node) { Replace(node.FirstTokenIndex, node.FirstTokenIndex, () => "tsql_left"); }
+
+            public override void Visit(RightFunctionCall node) { Replace(node.FirstTokenIndex, node.FirstTokenIndex, () => "tsql_right"); }
 
             public override void Visit(ConvertCall node)
             {
