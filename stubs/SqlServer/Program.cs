@@ -99,6 +99,11 @@ namespace SqlServerStandIn
                 }
             }
             catch (IOException) { }
+            catch (Exception e)
+            {
+                // A connection that breaks ends only itself, not the server.
+                Console.Error.WriteLine(e.Message);
+            }
             finally
             {
                 if (engine != null) engine.Close();
@@ -117,6 +122,7 @@ namespace SqlServerStandIn
                     reply.Done(done, 0x11, result.Count);
                 }
             }
+            catch (IOException) { }
             catch (Exception e)
             {
                 SqlError error = e as SqlError;
