@@ -82,9 +82,10 @@ namespace SqlServerStandIn
             TSqlScript script = (TSqlScript)new TSql160Parser(true).Parse(new StringReader(sql), out errors);
             if (errors.Count > 0) throw new SqlError(102, "Incorrect syntax near line " + errors[0].Line + ": " + errors[0].Message);
             List<Result> results = new List<Result>();
+            Scope scope = new Scope(script.ScriptTokenStream, variables);
             foreach (TSqlBatch batch in script.Batches)
                 foreach (TSqlStatement statement in batch.Statements)
-                    Exec(statement, new Scope(script.ScriptTokenStream, variables), results);
+                    Exec(statement, scope, results);
             return results;
         }
 

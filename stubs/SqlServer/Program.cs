@@ -64,7 +64,8 @@ namespace SqlServerStandIn
                                 reply.Done(0xFD, 0, 0);
                                 break;
                             case 0x01: // SQL batch
-                                Answer(reply, engine, Utf16(message, Headers(message), (message.Length - Headers(message)) / 2), new Dictionary<string, object>(), false);
+                                int start = Headers(message);
+                                Answer(reply, engine, Utf16(message, start, (message.Length - start) / 2), new Dictionary<string, object>(), false);
                                 break;
                             case 0x03: // RPC: sp_executesql
                                 Dictionary<string, object> parameters;
