@@ -59,6 +59,8 @@ namespace BelvaVan
                 {
                     DataPoint datapoint = new DataPoint();
                     string[] ChartValues = ChartDataPoint[j].Split('@');
+                    // A point without a value part, such as the empty one after a trailing '|', is skipped
+                    if (ChartValues.Length < 2 || ChartValues[1] == "") continue;
                     datapoint.YValue = Convert.ToDouble(ChartValues[1]);
                     datapoint.AxisLabel = ChartValues[0];
                     dataSeries1.Children.Add(datapoint);
