@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Threading;
 using taltanix.data;
 using Xunit;
 
@@ -57,6 +60,32 @@ public class DataTests
         data.ReturnDataSet(filled, "select count(*) from 客户信息");
         Assert.Equal(2, filled.Tables[0].Rows[0][0]);
         Assert.Equal("A.名称,A.类别", data.GetFieldList("A", "select ID,名称,类别 from 客户信息", "ID"));
+        Assert.Equal("A.ID,A.名称", data.GetFieldList("A", "select ID,名称,类别 from 客户信息", "客户ID,类别"));
+    }
+
+    [Fact]
+    public void ConcurrentRequestsNeverShareAConnection()
+    {
+        Exception failure = null;
+        Thread[] requests = Enumerable.Range(0, 8).Select(_ => new Thread(() =>
+        {
+            try
+            {
+                for (int i = 0; i < 200; i++)
+                {
+                    SqlConnection connection = data.GetConnect("Pool");
+                    Assert.Equal(1, new SqlCommand("select 1", connection).ExecuteScalar());
+                    connection.Close();
+                }
+            }
+            catch (Exception e)
+            {
+                failure = e;
+            }
+        })).ToArray();
+        foreach (Thread request in requests) request.Start();
+        foreach (Thread request in requests) request.Join();
+        Assert.Null(failure);
     }
 
     [Fact]

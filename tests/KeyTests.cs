@@ -40,6 +40,8 @@ public class KeyTests
         Hashtable login = Search("用户名", "zhang", "密码", "new", "盾号", "", "ClientIP", "127.0.0.1", "SessionID", "s1");
         Assert.Equal("张三", Column(Table(DataConst._数据集_登陆, login), "姓名"));
         login["密码"] = "(********)";
+        Assert.Equal(0, Table(DataConst._数据集_登陆, login).Rows.Count);
+        common.ExecSQL(DataConst._命令_设置在线时间, Search("Token", "s1", "PersonID", 1, "LoginInfo", ""));
         Assert.Equal("张三", Column(Table(DataConst._数据集_登陆, login), "姓名"));
         login["密码"] = "pw";
         Assert.Equal(0, Table(DataConst._数据集_登陆, login).Rows.Count);
@@ -110,9 +112,10 @@ public class KeyTests
         SqlServerFixture.Store("VW_所有历程(分店ID,过帐状态)", Row(1, "未过帐"), Row(1, "已过帐"));
         SqlServerFixture.Store("T_装机报价(单据编号,分店ID,红冲标记)", Row("ZJ1", 1, false), Row("ZJ2", 1, false));
         SqlServerFixture.Store("VW_收款情况(单据编号,单据类型,客户ID,分店ID,红冲标记,余额)", Row("ZJ1", "装机报价单", 1, 1, false, 50), Row("ZJ2", "装机报价单", 1, 1, false, 0),
-            Row("XS1", "销售单", 1, 1, false, 30), Row("FH1", "返还客户单", 1, 1, false, 15), Row("WX1", "维修结算", 1, 1, false, 0));
+            Row("XS1", "销售单", 1, 1, false, 30), Row("FH1", "返还客户单", 1, 1, false, 15), Row("WX1", "维修结算", 1, 1, false, 0), Row("WX2", "维修结算", 1, 1, false, 20));
         SqlServerFixture.Store("VW_付款情况(单据编号,单据类型,分店ID,红冲标记,余额)", Row("JH1", "进货单", 1, false, 20), Row("SX1", "送修返还单", 1, false, 10));
-        SqlServerFixture.Store("商品库存(库存数量,下限,上限,分店ID)", Row(1, 5, 10, 1), Row(20, 5, 10, 1), Row(7, 5, 10, 1));
+        SqlServerFixture.Store("商品库存(库存数量,下限,上限,分店ID)", Row(1, 5, 10, 1), Row(20, 5, 10, 1), Row(7, 5, 10, 1), Row(1, 5, 10, 2));
+        SqlServerFixture.Store("T_进货销售记录(分店ID,红冲标记,销售量)", Row(1, false, 3), Row(1, false, 4), Row(1, true, 9), Row(2, false, 6));
         SqlServerFixture.Store("调拨单(审核人ID,同意审核,进仓人ID)", Row(0, false, 5), Row(3, false, 5));
         SqlServerFixture.Store("银行业务(审核人ID,同意过帐,收款人ID)", Row(0, false, 5), Row(0, true, 5));
         SqlServerFixture.Store("维修记录(服务类型,处理状态)", Row("维修", "处理中"), Row("维修", "已完成"));
@@ -122,7 +125,7 @@ public class KeyTests
         Hashtable staff = Search("职员ID", 5), shop = Search("分店ID", 1);
         Assert.Equal(new[] { 1, 1, 1, 1, 1, 1 }, new[] { DataConst._值_未读内部短信数量, DataConst._值_待审批事务数量, DataConst._值_没处理的维护计划数量,
             DataConst._值_等待您确定后才能审核的调拨单数量, DataConst._值_等待您确定后才能审核的银行业务单数量, DataConst._值_待审核业务数量 }.Select(k => common.GetValue(k, staff)));
-        Assert.Equal(new[] { 1, 1, 1, 1, 2, 1, 1, 1, 2, 1, 2, 2 }, new[] { DataConst._值_超期业务数量, DataConst._值_超过了信誉额度客户数量, DataConst._值_未审核新建单据数量,
+        Assert.Equal(new[] { 1, 1, 1, 1, 2, 1, 1, 1, 2, 1, 2, 7 }, new[] { DataConst._值_超期业务数量, DataConst._值_超过了信誉额度客户数量, DataConst._值_未审核新建单据数量,
             DataConst._值_未收款装机笔数, DataConst._值_未收款业务笔数, DataConst._值_未付款业务笔数, DataConst._值_未收款维修笔数, DataConst._值_未付款维修笔数,
             DataConst._值_始于危险库存的商品数量, DataConst._值_未收款服务笔数, DataConst._值_等待返还给客户的商品数量, DataConst._值_销售量 }.Select(k => common.GetValue(k, shop)));
         Assert.Equal(1, common.GetValue(DataConst._值_未处理的维修业务数量, shop));

@@ -9,6 +9,7 @@ namespace taltanix.data
     class MsSQL:IData
     {
         private static ArrayList ConnectList; //连接数组
+        private static readonly object ConnectLock = new object();
 
         public string GetServerName()
         {
@@ -61,7 +62,7 @@ namespace taltanix.data
 
             SqlConnection sqlCon = GetConnect();
             SqlCommand cmd = new SqlCommand(sql, sqlCon);
-            cmd.CommandTimeout = 60000;
+            cmd.CommandTimeout = 60;
             try
             {
                 cmd.ExecuteNonQuery();
@@ -90,7 +91,7 @@ namespace taltanix.data
                 {   
                     submitsql=sql[i].ToString();
                     SqlCommand cmd = new SqlCommand(sql[i].ToString(), cn);
-                    cmd.CommandTimeout = 3600000;   
+                    cmd.CommandTimeout = 3600;   
                     cmd.Transaction = myTrans;
                     cmd.ExecuteNonQuery();
                 }
@@ -124,7 +125,7 @@ namespace taltanix.data
         {
             SqlConnection sqlCon = GetConnect();
             SqlDataAdapter sda = new SqlDataAdapter(sql, sqlCon);
-            sda.SelectCommand.CommandTimeout = 60000;
+            sda.SelectCommand.CommandTimeout = 60;
             try
             {
                 if(ds==null)ds=new DataSet();
@@ -143,6 +144,25 @@ namespace taltanix.data
             }
         }
 
+        public DataSet ReturnDataSet(string sql, ArrayList values) //执行SQL语句并返回DataSet，values依次为参数@p0,@p1...
+        {
+            DataSet ds = new DataSet();
+            SqlConnection sqlCon = GetConnect();
+            SqlDataAdapter sda = new SqlDataAdapter(sql, sqlCon);
+            sda.SelectCommand.CommandTimeout = 60;
+            for (int i = 0; i < values.Count; i++)
+                sda.SelectCommand.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
+            try
+            {
+                sda.Fill(ds);
+            }
+            finally
+            {
+                sqlCon.Close();
+            }
+            return ds;
+        }
+
         public bool Exists(string sql)
         {
             bool exist = true;
@@ -153,7 +173,7 @@ namespace taltanix.data
             string cmdText=String.Format("if exists({0}) select 1 else select 0",sql);
             
             SqlCommand cmd = new SqlCommand(cmdText, sqlCon);
-            cmd.CommandTimeout = 60000;
+            cmd.CommandTimeout = 60;
             try
             {
                 out0 = (int)cmd.ExecuteScalar();
@@ -180,7 +200,7 @@ namespace taltanix.data
             cmdText ="select count(*) from " + sql;
             
             SqlCommand cmd = new SqlCommand(cmdText, sqlCon);
-            cmd.CommandTimeout = 60000;
+            cmd.CommandTimeout = 60;
             try
             {
                 out0 = (int)cmd.ExecuteScalar();
@@ -201,7 +221,7 @@ namespace taltanix.data
             object fieldValue = null;
             SqlConnection sqlCon = GetConnect();
             SqlDataAdapter sda = new SqlDataAdapter(sql, sqlCon);
-            sda.SelectCommand.CommandTimeout = 60000;
+            sda.SelectCommand.CommandTimeout = 60;
             DataSet ds = new DataSet();
             try
             {
@@ -254,7 +274,7 @@ namespace taltanix.data
             {
                 string columnsName = objreader2.GetName(j);
                 //获取的field的名称
-                if (delField .IndexOf(columnsName) < 0)
+                if (Array.IndexOf(delField.Split(',', '|'), columnsName) < 0)
                 {
                     strStr = strStr + showName + "." + columnsName + ",";
                 }
@@ -315,25 +335,28 @@ namespace taltanix.data
             string DBName = dbName;
 
 
-            if (ConnectList == null)
-                ConnectList = new ArrayList();
-
-            foreach (SqlConnection var in ConnectList)
+            lock (ConnectLock)
             {
-                if (var != null)
-                    if (var.Database == DBName)
-                        if (var.State == ConnectionState.Closed)
-                        {
-                            var.Open();
-                            return var;
-                        }
+                if (ConnectList == null)
+                    ConnectList = new ArrayList();
 
-            }            
-            SqlConnection tmp;
-            tmp = new SqlConnection(GetConnectString(DBName));
-            tmp.Open();
-            ConnectList.Add(tmp);
-            return tmp;
+                foreach (SqlConnection var in ConnectList)
+                {
+                    if (var != null)
+                        if (var.Database == DBName)
+                            if (var.State == ConnectionState.Closed)
+                            {
+                                var.Open();
+                                return var;
+                            }
+
+                }            
+                SqlConnection tmp;
+                tmp = new SqlConnection(GetConnectString(DBName));
+                tmp.Open();
+                ConnectList.Add(tmp);
+                return tmp;
+            }
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Data;
 using System.Web;
 namespace taltanix.data
@@ -19,6 +20,32 @@ namespace taltanix.data
             if (!decimal.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
                 throw new ArgumentException("无效的数值:" + text);
             return text;
+        }
+        private static string SqlOrder(object value)
+        {
+            string text = value.ToString().Trim();
+            if (!Regex.IsMatch(text, @"^[\w.]+(\s+(asc|desc))?(\s*,\s*[\w.]+(\s+(asc|desc))?)*$", RegexOptions.IgnoreCase))
+                throw new ArgumentException("无效的排序:" + text);
+            return text;
+        }
+        private static string SqlValue(object value, System.Collections.ArrayList 参数)
+        {
+            参数.Add(value);
+            return "@p" + (参数.Count - 1);
+        }
+        private static string SqlList(object value, System.Collections.ArrayList 参数)
+        {
+            string list = "";
+            foreach (string item in value.ToString().Split(','))
+                list += (list == "" ? "" : ",") + SqlValue(item.Trim(), 参数);
+            return list;
+        }
+        private static string SqlCondition(object value, System.Collections.ArrayList 参数)
+        {
+            Match condition = Regex.Match(value == null ? "" : value.ToString(), @"^\s*(<=|>=|<>|!=|=|<|>)\s*(.*?)\s*$");
+            if (!condition.Success)
+                throw new ArgumentException("无效的条件:" + value);
+            return condition.Groups[1].Value + SqlValue(condition.Groups[2].Value, 参数);
         }
         public int GetValue(DataConst IndexKey, System.Collections.Hashtable search)
         {
@@ -161,7 +188,7 @@ namespace taltanix.data
                 {
                     ret = (int)DataAdaptor.DataObject.ReturnFieldValue(
                         string.Format(
-                        "select count(*) from VW_收款情况 left outer join 客户信息 on VW_收款情况.客户ID=客户信息.ID where VW_收款情况.单据类型='维修结算' and VW_收款情况.分店ID={0}",
+                        "select count(*) from VW_收款情况 left outer join 客户信息 on VW_收款情况.客户ID=客户信息.ID where VW_收款情况.单据类型='维修结算' and VW_收款情况.分店ID={0} and VW_收款情况.红冲标记=0 and VW_收款情况.余额>0",
                         SqlNumber(search["分店ID"]))
                         );
                 }
@@ -171,7 +198,7 @@ namespace taltanix.data
                 {
                     ret = (int)DataAdaptor.DataObject.ReturnFieldValue(
                         string.Format(
-                        "select count(*) from 商品库存 where 库存数量<下限 or 库存数量>上限 and 分店ID={0}",
+                        "select count(*) from 商品库存 where (库存数量<下限 or 库存数量>上限) and 分店ID={0}",
                         SqlNumber(search["分店ID"]))
                         );
                 }
@@ -230,7 +257,7 @@ namespace taltanix.data
                 {
                     ret = (int)DataAdaptor.DataObject.ReturnFieldValue(
                         string.Format(
-                        "select count(*) from vw_维修序列号 where 仓库名称='好件仓库' and  分店ID={0}",
+                        "select isnull(sum(销售量),0) from T_进货销售记录 where 分店ID={0} and 红冲标记=0",
                         SqlNumber(search["分店ID"]))
                         );
                 }
@@ -280,7 +307,9 @@ namespace taltanix.data
                     string 密码 = search["密码"].ToString();
                     if (密码 == "(********)")
                     {
-                        密码 = DataAdaptor.DataObject.ReturnFieldValue(string.Format("select 密码 from 职员信息 where 注册名='{0}'",SqlText(用户名))).ToString();
+                        // The saved password stands only for a user whose session (SessionID) is still online.
+                        DataTable 保存的密码 = ReturnDataSet("select 密码 from 职员信息 where 注册名=@p0 and ID in (select 职员ID from 在线人员 where Token=@p1)", new System.Collections.ArrayList { 用户名, search["SessionID"] }).Tables[0];
+                        密码 = 保存的密码.Rows.Count > 0 ? 保存的密码.Rows[0][0].ToString() : "";
                     }
                     ret = DataAdaptor.DataObject.ReturnDataSet(string.Format("exec dbo.P_登陆 '{0}','{1}','{2}','{3}','{4}'", SqlText(用户名),SqlText(密码),SqlText(search["盾号"]),SqlText(search["ClientIP"]),SqlText(search["SessionID"])));
                 }
@@ -347,7 +376,7 @@ namespace taltanix.data
                     {
                         if (search["系统变量_排序"].ToString() != "")
                         {
-                            排序字符串 = " order by " + search["系统变量_排序"].ToString();
+                            排序字符串 = " order by " + SqlOrder(search["系统变量_排序"]);
                         }
                     }
                     if (search.ContainsKey("隐藏停用"))
@@ -384,7 +413,8 @@ namespace taltanix.data
                 #region  返回商品库存
                 if (IndexKey == DataConst._数据集_商品库存)
                 {
-                    ret = DataAdaptor.DataObject.ReturnDataSet(string.Format("select ID,仓库ID,商品ID,仓库名称,商品名称,库存数量,锁定数量,可销数量,零售价,当前成本,序列号管理,保修说明 from VW_商品库存 where ID in ({0})", search["idlist"]));
+                    System.Collections.ArrayList 参数 = new System.Collections.ArrayList();
+                    ret = ReturnDataSet(string.Format("select ID,仓库ID,商品ID,仓库名称,商品名称,库存数量,锁定数量,可销数量,零售价,当前成本,序列号管理,保修说明 from VW_商品库存 where ID in ({0})", SqlList(search["idlist"], 参数)), 参数);
                 }
                 #endregion
                 #region 全部商品库存ID
@@ -402,8 +432,9 @@ namespace taltanix.data
                     if (库存ID列表 == "")
                         库存ID列表 = "0";
                     string 库存数量条件 = "";
+                    System.Collections.ArrayList 参数 = new System.Collections.ArrayList();
                     if (search["库存数量_条件1"] != null)
-                       库存数量条件= string.Format(" and 商品库存.库存数量{0} ", search["库存数量_条件1"]);
+                       库存数量条件= string.Format(" and 商品库存.库存数量{0} ", SqlCondition(search["库存数量_条件1"], 参数));
 
                     string 关键字=search["关键字"].ToString();
                     char[] 分隔符= new char[ ]{' '};
@@ -414,9 +445,9 @@ namespace taltanix.data
                         关键字条件 += string.Format(" and (名称 like '%{0}%' or 助记码 like '%{0}%' or isnull(条形码,'') like '%{0}%')",SqlText(项));
                     }
 
-                    ret = DataAdaptor.DataObject.ReturnDataSet(
+                    ret = ReturnDataSet(
                         string.Format("select 商品库存.id from 商品库存 left outer join 商品指标 on 商品库存.仓库ID=商品指标.仓库ID and 商品库存.商品ID=商品指标.商品ID where 商品库存.商品ID in (select ID from 商品信息 where 停用=0 {0} and 系统编号 like '{1}%') and (商品库存.仓库ID={2} or {2}=0) and 商品库存.仓库ID in (select ID from 仓库 where 分店ID={3}) {4} order by 商品指标.活跃值"
-                        , 关键字条件, SqlText(search["分类编号"]), SqlNumber(库存ID列表), SqlNumber(search["分店ID"]), 库存数量条件));
+                        , 关键字条件, SqlText(search["分类编号"]), SqlNumber(库存ID列表), SqlNumber(search["分店ID"]), 库存数量条件), 参数);
                 }
                 #endregion
 
@@ -439,11 +470,11 @@ namespace taltanix.data
                         显示隐藏 = Convert.ToInt32(search["显示隐藏"]);
 
 
-                    ret = DataAdaptor.DataObject
-                        .ReturnDataSet(
+                    System.Collections.ArrayList 参数 = new System.Collections.ArrayList();
+                    ret = ReturnDataSet(
                         string.Format(
 "select A.ID,A.编号,A.名称,A.联系人,A.联系电话+A.手机 as 联系电话,B.超期应收帐款,B.超期应付帐款,B.超期综合应收,B.应收帐款,B.应付帐款,B.综合应收,B.分店ID from VW_客户信息 A left outer join (select * from 客户汇总 where 分店ID={3}) as B on A.ID=B.客户ID  where A.id in ({0})  and (A.类别='客户／供应商' or A.类别='供应商／客户' or A.类别='{1}' or '{1}'='')  and ({2}=1 or A.停用=0)"
-                , ID列表, SqlText(search["类别"]), 显示隐藏, 分店ID)
+                , SqlList(ID列表, 参数), SqlText(search["类别"]), 显示隐藏, 分店ID), 参数
                         );
                 }
                 #endregion
@@ -465,9 +496,10 @@ namespace taltanix.data
                 #region 业务员业绩
                 if (IndexKey == DataConst._数据集_业务员业绩)
                 {
-                    ret = DataAdaptor.DataObject.ReturnDataSet(
+                    System.Collections.ArrayList 参数 = new System.Collections.ArrayList();
+                    ret = ReturnDataSet(
                         string.Format("exec 业务员业绩 {0},{1},0,'{2}','{3}','{4}',{5}"
-                        , SqlNumber(search["分店ID"]), SqlNumber(search["部门ID"]), SqlText(search["开始时间"]), SqlText(search["结束时间"]), SqlText(search["统计方式"]), search["隐藏停用员工"]));
+                        , SqlNumber(search["分店ID"]), SqlNumber(search["部门ID"]), SqlText(search["开始时间"]), SqlText(search["结束时间"]), SqlText(search["统计方式"]), SqlValue(search["隐藏停用员工"], 参数)), 参数);
                 }
                 #endregion
 
@@ -528,13 +560,15 @@ namespace taltanix.data
                     if (单据类型.EndsWith("|")) 单据类型 = 单据类型.Substring(0, 单据类型.Length - 1);
                     单据类型 = 单据类型.Replace("|", "','");
 
-                    ret = DataAdaptor.DataObject.ReturnDataSet(string.Format("select 库存流水.id from 库存流水 left outer join 仓库 on 库存流水.仓库ID=仓库.ID where 过帐时间 between '{0}' and '{1}' and (仓库ID={2} or {2}=0) and (商品ID={3} or {3}=0) and 红冲标记{4} and 红冲标记{5} and (仓库.分店ID={6} or {6}=0) and (单据类型 in ('{7}') or '' in ('{7}'))", SqlText(search["过帐时间_开始"]), SqlText(search["过帐时间_结束"]), SqlNumber(search["仓库ID"]), SqlNumber(search["商品ID"]), search["红冲标记_条件1"], search["红冲标记_条件2"], SqlNumber(search["分店ID"]), 单据类型));
+                    System.Collections.ArrayList 参数 = new System.Collections.ArrayList();
+                    ret = ReturnDataSet(string.Format("select 库存流水.id from 库存流水 left outer join 仓库 on 库存流水.仓库ID=仓库.ID where 过帐时间 between '{0}' and '{1}' and (仓库ID={2} or {2}=0) and (商品ID={3} or {3}=0) and 红冲标记{4} and 红冲标记{5} and (仓库.分店ID={6} or {6}=0) and (单据类型 in ('{7}') or '' in ('{7}'))", SqlText(search["过帐时间_开始"]), SqlText(search["过帐时间_结束"]), SqlNumber(search["仓库ID"]), SqlNumber(search["商品ID"]), SqlCondition(search["红冲标记_条件1"], 参数), SqlCondition(search["红冲标记_条件2"], 参数), SqlNumber(search["分店ID"]), 单据类型), 参数);
                 }
                 #endregion
                 #region  返回库存流水
                 if (IndexKey == DataConst._数据集_库存流水)
                 {
-                    ret = DataAdaptor.DataObject.ReturnDataSet(string.Format("select * from T_库存流水 where id in ({0})", search["idlist"]));
+                    System.Collections.ArrayList 参数 = new System.Collections.ArrayList();
+                    ret = ReturnDataSet(string.Format("select * from T_库存流水 where id in ({0})", SqlList(search["idlist"], 参数)), 参数);
                 }
                 #endregion
 
@@ -648,10 +682,14 @@ namespace taltanix.data
             catch (WebException ex)
             {
                 Response = (HttpWebResponse)ex.Response;
+                if (Response == null) throw;
             }
 
-            StreamReader sr = new StreamReader(Response.GetResponseStream(), System.Text.Encoding.Default);
-            ret = sr.ReadToEnd();
+            using (Response)
+            using (StreamReader sr = new StreamReader(Response.GetResponseStream(), System.Text.Encoding.Default))
+            {
+                ret = sr.ReadToEnd();
+            }
             return ret;
         }
     }
