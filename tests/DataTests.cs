@@ -56,6 +56,8 @@ public class DataTests
         DataSet named = new DataSet();
         data.ReturnDataSet(named, "客户", "select 名称 from 客户信息 where 停用=0");
         Assert.Equal("东方", named.Tables["客户"].Rows[0][0]);
+        data.ReturnDataSet(named, "仓库", "select 分店ID from 仓库");
+        Assert.Equal(2, named.Tables["仓库"].Rows[0][0]);
         DataSet filled = new DataSet();
         data.ReturnDataSet(filled, "select count(*) from 客户信息");
         Assert.Equal(2, filled.Tables[0].Rows[0][0]);

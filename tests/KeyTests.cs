@@ -72,8 +72,10 @@ public class KeyTests
         Assert.Equal("updated", Column(Table(DataConst._数据集_获取登陆信息, Search("Token", "t1")), "登陆信息"));
         common.ExecSQL(DataConst._命令_设置验证参数, Search("验证参数", "key1"));
         Assert.Equal("key1", data.ReturnFieldValue("select 验证参数 from 系统信息"));
+        common.ExecSQL(DataConst._命令_设置在线时间, Search("Token", "t2", "PersonID", 1, "LoginInfo", "other session"));
+        Assert.Equal("other session", Column(Table(DataConst._数据集_获取登陆信息, Search("Token", "t2")), "登陆信息"));
         common.ExecSQL(DataConst._命令_登出, Search("Token", "t1"));
-        Assert.Equal(0, data.ReturnRsCount("在线人员"));
+        Assert.Equal(1, data.ReturnRsCount("在线人员"));
         Assert.Equal("退出", data.ReturnFieldValue("select 类别 from 登陆日志 where 职员ID=1 and Token='t1'"));
     }
 

@@ -129,7 +129,7 @@ namespace taltanix.data
             try
             {
                 if(ds==null)ds=new DataSet();
-                for(int i=0;i<3 && ds.Tables.Count<=0;i++)
+                for(int i=0;i<3 && (i==0 || !ds.Tables.Contains(tableName != "" ? tableName : "Table"));i++)
                 {
                     if (tableName != "") sda.Fill(ds, tableName); else sda.Fill(ds);
                 }

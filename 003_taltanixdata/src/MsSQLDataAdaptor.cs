@@ -645,7 +645,7 @@ namespace taltanix.data
                 #region 设置在线时间
                 if (IndexKey == DataConst._命令_设置在线时间)
                 {
-                    string sql = string.Format("if exists(select * from 在线人员 where 职员ID={1}) begin update 在线人员 set 时间=getdate() where Token='{0}' end else begin insert into 在线人员(职员ID,Token,登陆信息,时间) values ({1},'{0}','{2}',getdate()) end"
+                    string sql = string.Format("if exists(select * from 在线人员 where Token='{0}') begin update 在线人员 set 时间=getdate() where Token='{0}' end else begin insert into 在线人员(职员ID,Token,登陆信息,时间) values ({1},'{0}','{2}',getdate()) end"
                             , SqlText(search["Token"]), SqlNumber(search["PersonID"]), SqlText(search["LoginInfo"]));
 
                     DataAdaptor.DataObject.ExecSql(sql);
