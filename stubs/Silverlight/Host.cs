@@ -20,19 +20,34 @@ namespace SilverlightHost
 
         static UiThread uiThread;
 
+        /// <summary>
+        /// Runs UI work on the calling thread with the UI thread's context, so that what it starts posts
+        /// its callbacks there; the caller's own context (a test runner's, say) is put back after.
+        /// </summary>
+        static void OnUiThread(Action work)
+        {
+            SynchronizationContext caller = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(uiThread);
+            try { work(); }
+            finally { SynchronizationContext.SetSynchronizationContext(caller); }
+        }
+
         /// <summary>Starts the application on the calling thread, which becomes its UI thread.</summary>
         public static void Start(Application application)
         {
-            SynchronizationContext.SetSynchronizationContext(uiThread = new UiThread());
-            application.OnStartup();
-            (application.RootVisual as FrameworkElement)?.OnLoaded();
+            uiThread = new UiThread();
+            OnUiThread(() =>
+            {
+                application.OnStartup();
+                (application.RootVisual as FrameworkElement)?.OnLoaded();
+            });
         }
 
         /// <summary>Runs the next callback posted to the UI thread; false when none came in time.</summary>
         public static bool RunPending(TimeSpan timeout)
         {
             if (!uiThread.Posted.TryTake(out Action callback, timeout)) return false;
-            callback();
+            OnUiThread(callback);
             return true;
         }
 
@@ -49,7 +64,9 @@ namespace SilverlightHost
             if (method == null || method.GetCustomAttribute<ScriptableMemberAttribute>() == null) throw new MissingMethodException(scriptKey, methodName);
             ParameterInfo[] parameters = method.GetParameters();
             for (int i = 0; i < args.Length; i++) args[i] = Convert.ChangeType(args[i], parameters[i].ParameterType);
-            return method.Invoke(instance, args);
+            object result = null;
+            OnUiThread(() => result = method.Invoke(instance, args));
+            return result;
         }
     }
 }
