@@ -26,7 +26,7 @@ public sealed class SqlServerFixture : IDisposable
         AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
         Use("tests-Default");
         string port = ConfigurationManager.AppSettings["ServerName"].Split(',')[1];
-        server = Process.Start(new ProcessStartInfo("dotnet", "stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll " + port + " 003_taltanixdata/schema.sql")
+        server = Process.Start(new ProcessStartInfo("dotnet", "stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll " + port + " taltanix.data/schema.sql")
         {
             WorkingDirectory = root,
             UseShellExecute = false,
