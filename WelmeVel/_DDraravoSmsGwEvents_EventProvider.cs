@@ -27,7 +27,7 @@ namespace WelmeVel
         private void Init()
         {
             IConnectionPoint pConnectionPoint = null;
-            Guid DIID = new Guid(new byte[] { 156, 132, 23, 192, 227, 6, 108, 75, 181, 226, 122, 94, 148, 70, 169, 31 });
+            Guid DIID = typeof(_DDraravoSmsGwEvents).GUID;
             m_ConnectionPointContainer.FindConnectionPoint(ref DIID, out pConnectionPoint);
             m_ConnectionPoint = pConnectionPoint;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
@@ -74,17 +74,17 @@ namespace WelmeVel
                         // nCount is read before RemoveAt, so nCount == 1 below means the list has
                         // just become empty.
                         int nCount = m_aEventSinkHelpers.Count;
-                        int cookie = 0;
-                        for (cookie = 0; cookie < nCount; cookie++)
+                        int index = 0;
+                        for (index = 0; index < nCount; index++)
                         {
-                            _DDraravoSmsGwEvents_SinkHelper pEventHelper = (_DDraravoSmsGwEvents_SinkHelper)m_aEventSinkHelpers[cookie];
+                            _DDraravoSmsGwEvents_SinkHelper pEventHelper = (_DDraravoSmsGwEvents_SinkHelper)m_aEventSinkHelpers[index];
                             // Helpers created for the other events leave this field null and are
                             // skipped. Equals matches a delegate with the same target and method.
-                            if ((pEventHelper.m_ConnectStatusDelegate != null) && (((System.Delegate)pEventHelper.m_ConnectStatusDelegate).Equals(value)))
+                            if ((pEventHelper.m_ConnectStatusDelegate != null) && (pEventHelper.m_ConnectStatusDelegate.Equals(value)))
                             {
                                 // The entry leaves the list before Unadvise, so if Unadvise
                                 // throws, the helper is already gone from the list.
-                                m_aEventSinkHelpers.RemoveAt(cookie);
+                                m_aEventSinkHelpers.RemoveAt(index);
                                 m_ConnectionPoint.Unadvise(pEventHelper.m_dwCookie);
                                 // Once the last subscription is gone, the connection point is
                                 // released and both fields are nulled, so the next add runs Init
@@ -146,13 +146,13 @@ namespace WelmeVel
                     if (!(m_aEventSinkHelpers == null))
                     {
                         int nCount = m_aEventSinkHelpers.Count;
-                        int cookie = 0;
-                        for (cookie = 0; cookie < nCount; cookie++)
+                        int index = 0;
+                        for (index = 0; index < nCount; index++)
                         {
-                            _DDraravoSmsGwEvents_SinkHelper pEventHelper = (_DDraravoSmsGwEvents_SinkHelper)m_aEventSinkHelpers[cookie];
-                            if ((pEventHelper.m_SendSmsResultDelegate != null) && (((System.Delegate)pEventHelper.m_SendSmsResultDelegate).Equals(value)))
+                            _DDraravoSmsGwEvents_SinkHelper pEventHelper = (_DDraravoSmsGwEvents_SinkHelper)m_aEventSinkHelpers[index];
+                            if ((pEventHelper.m_SendSmsResultDelegate != null) && (pEventHelper.m_SendSmsResultDelegate.Equals(value)))
                             {
-                                m_aEventSinkHelpers.RemoveAt(cookie);
+                                m_aEventSinkHelpers.RemoveAt(index);
                                 m_ConnectionPoint.Unadvise(pEventHelper.m_dwCookie);
                                 if (nCount == 1)
                                 {
@@ -207,13 +207,13 @@ namespace WelmeVel
                     if (!(m_aEventSinkHelpers == null))
                     {
                         int nCount = m_aEventSinkHelpers.Count;
-                        int cookie = 0;
-                        for (cookie = 0; cookie < nCount; cookie++)
+                        int index = 0;
+                        for (index = 0; index < nCount; index++)
                         {
-                            _DDraravoSmsGwEvents_SinkHelper pEventHelper = (_DDraravoSmsGwEvents_SinkHelper)m_aEventSinkHelpers[cookie];
-                            if ((pEventHelper.m_RecvsmsDelegate != null) && (((System.Delegate)pEventHelper.m_RecvsmsDelegate).Equals(value)))
+                            _DDraravoSmsGwEvents_SinkHelper pEventHelper = (_DDraravoSmsGwEvents_SinkHelper)m_aEventSinkHelpers[index];
+                            if ((pEventHelper.m_RecvsmsDelegate != null) && (pEventHelper.m_RecvsmsDelegate.Equals(value)))
                             {
-                                m_aEventSinkHelpers.RemoveAt(cookie);
+                                m_aEventSinkHelpers.RemoveAt(index);
                                 m_ConnectionPoint.Unadvise(pEventHelper.m_dwCookie);
                                 if (nCount == 1)
                                 {
@@ -269,13 +269,13 @@ namespace WelmeVel
                     if (!(m_aEventSinkHelpers == null))
                     {
                         int nCount = m_aEventSinkHelpers.Count;
-                        int cookie = 0;
-                        for (cookie = 0; cookie < nCount; cookie++)
+                        int index = 0;
+                        for (index = 0; index < nCount; index++)
                         {
-                            _DDraravoSmsGwEvents_SinkHelper pEventHelper = (_DDraravoSmsGwEvents_SinkHelper)m_aEventSinkHelpers[cookie];
-                            if ((pEventHelper.m_SendReportDelegate != null) && (((System.Delegate)pEventHelper.m_SendReportDelegate).Equals(value)))
+                            _DDraravoSmsGwEvents_SinkHelper pEventHelper = (_DDraravoSmsGwEvents_SinkHelper)m_aEventSinkHelpers[index];
+                            if ((pEventHelper.m_SendReportDelegate != null) && (pEventHelper.m_SendReportDelegate.Equals(value)))
                             {
-                                m_aEventSinkHelpers.RemoveAt(cookie);
+                                m_aEventSinkHelpers.RemoveAt(index);
                                 m_ConnectionPoint.Unadvise(pEventHelper.m_dwCookie);
                                 if (nCount == 1)
                                 {
