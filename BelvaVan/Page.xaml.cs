@@ -52,9 +52,9 @@ namespace BelvaVan
             string[] ChartSeries = chartData.Split('^');
             for (int i = 0; i < ChartSeries.Length; i++)
             {
-                DataSeries dataSeries1 = new DataSeries();
+                DataSeries dataSeries = new DataSeries();
                 string[] ChartDataPoint = ChartSeries[i].Split('|');
-                dataSeries1.LegendText = ChartDataPoint[0];
+                dataSeries.LegendText = ChartDataPoint[0];
                 for (int j = 1; j < ChartDataPoint.Length; j++)
                 {
                     DataPoint datapoint = new DataPoint();
@@ -63,20 +63,20 @@ namespace BelvaVan
                     if (ChartValues.Length < 2 || ChartValues[1] == "") continue;
                     datapoint.YValue = Convert.ToDouble(ChartValues[1]);
                     datapoint.AxisLabel = ChartValues[0];
-                    dataSeries1.Children.Add(datapoint);
+                    dataSeries.Children.Add(datapoint);
 
                 }
                 // Every series is drawn with the one chart type passed in from script.
-                dataSeries1.RenderAs = ChartType;
-                chart.Children.Add(dataSeries1);
+                dataSeries.RenderAs = ChartType;
+                chart.Children.Add(dataSeries);
             }
 
             // Create a Title object and set its text property to display a title for Chart on top
-            Title title1 = new Title();
-            title1.Text = ChartTitle;
+            Title title = new Title();
+            title.Text = ChartTitle;
 
             // Add title to the Chart
-            chart.Children.Add(title1);
+            chart.Children.Add(title);
             // Set the width and height of the Chart
             chart.Width = cWidth;
             chart.Height = cHeight;
