@@ -22,8 +22,8 @@ namespace taltanix.data
             if(Token==null||Token=="")Token="-";
             
 	    
-            string[] DataPassword = Token.Split('-');
-            string DataBaseName = DataPassword.Length > 1 ? DataPassword[1] : "";
+            string[] TokenParts = Token.Split('-');
+            string DataBaseName = TokenParts.Length > 1 ? TokenParts[1] : "";
             if (DataBaseName == "")
                 DataBaseName = ConfigurationManager.AppSettings["DataBaseName"];
             return DataBaseName;
@@ -167,7 +167,7 @@ namespace taltanix.data
         {
             bool exist = true;
             
-            int out0 = 0;
+            int result = 0;
             SqlConnection sqlCon = GetConnect();
             
             string cmdText=String.Format("if exists({0}) select 1 else select 0",sql);
@@ -176,8 +176,8 @@ namespace taltanix.data
             cmd.CommandTimeout = 60;
             try
             {
-                out0 = (int)cmd.ExecuteScalar();
-                if (out0 == 0) exist = false;
+                result = (int)cmd.ExecuteScalar();
+                if (result == 0) exist = false;
             }
             catch (SqlException e)
             {
@@ -194,7 +194,7 @@ namespace taltanix.data
         {
             string cmdText;
             
-            int out0 = 0;
+            int count = 0;
             SqlConnection sqlCon = GetConnect();
                       
             cmdText ="select count(*) from " + sql;
@@ -203,7 +203,7 @@ namespace taltanix.data
             cmd.CommandTimeout = 60;
             try
             {
-                out0 = (int)cmd.ExecuteScalar();
+                count = (int)cmd.ExecuteScalar();
             }
             catch (SqlException e)
             {
@@ -213,7 +213,7 @@ namespace taltanix.data
             {
                 sqlCon.Close();
             }
-            return out0;
+            return count;
         }
 
         public object ReturnFieldValue(string sql)
@@ -261,35 +261,34 @@ namespace taltanix.data
         public string GetFieldList(string showName,string sql, string delField)
         {
             SqlConnection sqlcon = GetConnect();
-            string strStr = "";
+            string fieldList = "";
             try
             {
             SqlCommand cmd = new SqlCommand(sql, sqlcon);
             cmd.CommandType = CommandType.Text;
-            SqlDataReader objreader2;
-            objreader2 = cmd.ExecuteReader();
+            SqlDataReader reader;
+            reader = cmd.ExecuteReader();
 
-            int k = objreader2.FieldCount;
-            for (int j = 0; j <= k - 1; j++)
+            for (int j = 0; j < reader.FieldCount; j++)
             {
-                string columnsName = objreader2.GetName(j);
+                string columnsName = reader.GetName(j);
                 //获取的field的名称
                 if (Array.IndexOf(delField.Split(',', '|'), columnsName) < 0)
                 {
-                    strStr = strStr + showName + "." + columnsName + ",";
+                    fieldList = fieldList + showName + "." + columnsName + ",";
                 }
                 
             }
-            while (strStr.EndsWith(","))
+            while (fieldList.EndsWith(","))
             { 
-                strStr = strStr.Substring(0, strStr.Length - 1); 
+                fieldList = fieldList.Substring(0, fieldList.Length - 1); 
             }
             }
             finally
             {
                 sqlcon.Close();
             }
-            return strStr;
+            return fieldList;
         }
 
 
@@ -332,30 +331,27 @@ namespace taltanix.data
 
         public SqlConnection GetConnect(string dbName)
         {
-            string DBName = dbName;
-
-
             lock (ConnectLock)
             {
                 if (ConnectList == null)
                     ConnectList = new ArrayList();
 
-                foreach (SqlConnection var in ConnectList)
+                foreach (SqlConnection connect in ConnectList)
                 {
-                    if (var != null)
-                        if (var.Database == DBName)
-                            if (var.State == ConnectionState.Closed)
+                    if (connect != null)
+                        if (connect.Database == dbName)
+                            if (connect.State == ConnectionState.Closed)
                             {
-                                var.Open();
-                                return var;
+                                connect.Open();
+                                return connect;
                             }
 
                 }            
-                SqlConnection tmp;
-                tmp = new SqlConnection(GetConnectString(DBName));
-                tmp.Open();
-                ConnectList.Add(tmp);
-                return tmp;
+                SqlConnection newConnect;
+                newConnect = new SqlConnection(GetConnectString(dbName));
+                newConnect.Open();
+                ConnectList.Add(newConnect);
+                return newConnect;
             }
         }
     }
