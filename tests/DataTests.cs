@@ -15,17 +15,17 @@ public class DataTests
     [Fact]
     public void ConnectsWithTheSettingsAndTheDatabaseThatTheTokenNames()
     {
-        SqlServerFixture.Use("guest-D1");
+        SqlServerFixture.Use("guest-Shop1");
         data.TestDataConnect();
         Assert.Equal("127.0.0.1,14331", data.GetServerName());
         Assert.Equal("sa", data.GetUserName());
         Assert.Equal("tests", data.GetPassword());
-        Assert.Equal("D1", data.GetDatabaseName());
-        Assert.Contains("Initial Catalog=D1", data.GetConnectString());
-        Assert.Equal("D1", data.GetConnect().Database);
+        Assert.Equal("Shop1", data.GetDatabaseName());
+        Assert.Contains("Initial Catalog=Shop1", data.GetConnectString());
+        Assert.Equal("Shop1", data.GetConnect().Database);
         SqlServerFixture.Use("");
         Assert.Equal("Default", data.GetDatabaseName());
-        SqlServerFixture.Use("guest-D1");
+        SqlServerFixture.Use("guest-Shop1");
         SqlServerFixture.Setting("SetDBName", "1");
         try
         {
@@ -40,7 +40,7 @@ public class DataTests
     [Fact]
     public void RunsEachFormOfStatement()
     {
-        SqlServerFixture.Use("guest-D2");
+        SqlServerFixture.Use("guest-Statements");
         data.ExecSql("insert into 仓库(分店ID) values(1)");
         Assert.Equal(1, data.Insert("insert into 客户信息(名称,类别,停用) values('东方','客户',0)"));
         Assert.Equal(2, data.Insert("insert into 客户信息(名称,类别,停用) values('西城','供应商',1)"));

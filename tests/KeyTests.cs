@@ -31,7 +31,7 @@ public class KeyTests
     [Fact]
     public void LogsInWithThePasswordOrTheSavedPassword()
     {
-        SqlServerFixture.Use("guest-D3");
+        SqlServerFixture.Use("guest-Login");
         SqlServerFixture.Store("职员信息(注册名,密码,姓名,分店ID,部门ID,停用)", Row("zhang", "pw", "张三", 1, 1, false));
         Assert.Equal(1, common.GetValue(DataConst._值_检查员工密码, Search("职员ID", 1, "密码", "pw")));
         common.ExecSQL(DataConst._命令_修改员工密码, Search("职员ID", 1, "密码", "new"));
@@ -95,7 +95,7 @@ public class KeyTests
     [Fact]
     public void GivesTheNextBillNumberOfABillType()
     {
-        SqlServerFixture.Use("guest-D4");
+        SqlServerFixture.Use("guest-BillNumber");
         SqlServerFixture.Store("单据流水(单据编号)", Row("XS0007"), Row("XS0012"), Row("JH0099"));
         Assert.Equal(13, common.GetValue(DataConst._值_获得新单据流水号, Search("length", 4, "billtype", "XS")));
         Assert.Equal(1, common.GetValue(DataConst._值_获得新单据流水号, Search("length", 4, "billtype", "TH")));
@@ -105,7 +105,7 @@ public class KeyTests
     [Fact]
     public void CountsEachDashboardItem()
     {
-        SqlServerFixture.Use("guest-D5");
+        SqlServerFixture.Use("guest-Dashboard");
         SqlServerFixture.Store("OA_内部短信(ShopID,RecID,HasRead)", Row(1, 5, false), Row(1, 5, true), Row(0, 5, false));
         SqlServerFixture.Store("OA_业务审批(审批人ID,状态)", Row(5, "待审批"), Row(5, "已审批"));
         SqlServerFixture.Store("维护计划(维护人ID,维护时间)", Row(5, DateTime.Today.AddDays(-1)), Row(5, DateTime.Today.AddDays(1)));
@@ -137,7 +137,7 @@ public class KeyTests
     [Fact]
     public void FindsCustomersAndTheirBalances()
     {
-        SqlServerFixture.Use("guest-D6");
+        SqlServerFixture.Use("guest-Customers");
         SqlServerFixture.Store("客户信息(编号,名称,助记码,联系人,联系电话,手机,类别,系统编号,分店ID,停用)", Row("K1", "东方电脑", "DFDN", "王", "111", "139", "客户", "0101", 1, false),
             Row("K2", "西城科技", "XCKJ", "李", null, null, "供应商", "0102", 2, false), Row("K3", "东方旧店", "DFJD", "", "", "", "客户", "0101", 1, true));
         SqlServerFixture.Store("客户汇总(客户ID,分店ID,应收帐款,应付帐款,综合应收)", Row(1, 1, 50, 0, 50), Row(2, 1, 0, 0, 0));
@@ -157,7 +157,7 @@ public class KeyTests
     [Fact]
     public void FindsGoodsStockAndStockMoves()
     {
-        SqlServerFixture.Use("guest-D7");
+        SqlServerFixture.Use("guest-Goods");
         SqlServerFixture.Store("仓库(分店ID)", Row(1), Row(2));
         SqlServerFixture.Store("商品信息(名称,助记码,条形码,系统编号,仓库ID,停用)", Row("键盘", "JP", "6901", "0201", 1, false), Row("鼠标", "SB", "6902", "0202", 1, false), Row("旧键盘", "JJP", "6903", "0201", 1, true));
         SqlServerFixture.Store("商品库存(仓库ID,商品ID,分店ID,库存数量)", Row(1, 1, 1, 5), Row(1, 2, 1, 0), Row(1, 3, 1, 9), Row(2, 1, 2, 4));
@@ -182,7 +182,7 @@ public class KeyTests
     [Fact]
     public void ReportsSalesPurchasesAndFunds()
     {
-        SqlServerFixture.Use("guest-D8");
+        SqlServerFixture.Use("guest-Reports");
         SqlServerFixture.Store("职员信息(姓名,分店ID,部门ID,停用)", Row("张三", 1, 1, false), Row("李四", 1, 1, true));
         SqlServerFixture.Store("T_进货销售记录(业务员ID,过帐时间,分店ID,红冲标记,销售量,销售金额,销售提成,销售利润,进货量,进货金额)",
             Row(1, "2026-03-05", 1, false, 2, 200, 10, 50, 0, 0), Row(1, "2026-03-06", 1, false, 1, 100, 5, 20, 3, 300), Row(1, "2026-03-06", 1, true, 9, 900, 0, 0, 0, 0));
@@ -214,7 +214,7 @@ public class KeyTests
     [Fact]
     public void KeepsTheApprovalSettingsOfABusinessType()
     {
-        SqlServerFixture.Use("guest-D9");
+        SqlServerFixture.Use("guest-Approval");
         SqlServerFixture.Store("审核流程设置(业务类型,分店ID,序号)", Row("销售单", 1, 2), Row("销售单", 1, 1), Row("进货单", 1, 1));
         SqlServerFixture.Store("审核人设置(业务类型,分店ID)", Row("销售单", 1), Row("销售单", 2));
         Hashtable sale = Search("业务类型", "销售单", "分店ID", 1);
